@@ -59,7 +59,7 @@ namespace Plugin.SailPlay.App.Helpers
 		/// <summary>
 		/// Обработать сканирование бонусной ссылки
 		/// </summary>
-		public static bool OnBonusLinkScanned(string link, IOrder order, Resto.Front.Api.IOperationService os, IViewManager vm)
+		public static bool OnBonusLinkScanned(string link, IOrder order, Resto.Front.Api.IOperationService os, IViewManager vm = null)
 		{
 			// When the premium integration is turned off, bonus links are ignored and false is
 			// returned.
@@ -116,7 +116,7 @@ namespace Plugin.SailPlay.App.Helpers
 		{
 			// Looks up the guest by card number. On success the check-in data is saved on the
 			// order before any view opens.
-			var userCheckinInfo = PluginContext.UserClient.GetUserInfo(new System.Collections.Generic.KeyValuePair<Clients.SailPlay.Params.UserIdParam, object>(Clients.SailPlay.Params.UserIdParam.CardNnumber, barcode)).Data;
+			var userCheckinInfo = PluginContext.UserClient.GetUserInfo(new System.Collections.Generic.KeyValuePair<Clients.SailPlay.Params.UserIdParam, object>(Clients.SailPlay.Params.UserIdParam.CardNumber, barcode)).Data;
 
 			if (userCheckinInfo == null || userCheckinInfo.Status != Clients.SailPlay.Enums.ResponceStatus.Ok)
 			{

@@ -1,4 +1,3 @@
-using Clients.SailPlay.Base.Requests;
 using Plugin.SailPlay.App.Extensions;
 using Plugin.SailPlay.App.Interfaces;
 using System.Linq;

@@ -11,7 +11,7 @@ namespace Plugin.SailPlay.App.Helpers.Config
         /// Converts the numeric settings to strings for the loyalty client. Zeros come through as
         /// "0".
         /// </summary>
-        public static SailPlayConfig ToSailPlayConfig(IPluginConfig config)
+        public static SailPlayConfig ToSailPlayConfig(this IPluginConfig config)
         {
             return new SailPlayConfig()
             {

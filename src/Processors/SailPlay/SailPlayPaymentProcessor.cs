@@ -12,6 +12,7 @@ using Resto.Front.Api.Exceptions;
 using Resto.Front.Api.UI;
 
 using Serilog;
+using PluginContext = Plugin.SailPlay.PluginContext;
 
 namespace Processors.SailPlay
 {

@@ -214,7 +214,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
                     var response = PluginContext.UserClient.GetUserInfo(new KeyValuePair<UserIdParam, object>(UserIdParam.Phone, Phone));
                     // A missing response body counts as failure, since a null status is not
                     // Success.
-                    if (response.Data?.Status != Status.Success)
+                    if (response.Data?.Status != ResponceStatus.Ok)
                     {
                         PluginContext.Operations.AddErrorMessage(string.Format(CultureHelper.GetCultureString("string_failed_get_user_phone_number_info"), Phone));
                         return;
@@ -226,7 +226,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
                 else if (!string.IsNullOrWhiteSpace(CardNumber))
                 {
                     var response = PluginContext.UserClient.GetUserInfo(new KeyValuePair<UserIdParam, object>(UserIdParam.CardNumber, CardNumber));
-                    if (response.Data?.Status != Status.Success)
+                    if (response.Data?.Status != ResponceStatus.Ok)
                     {
                         PluginContext.Operations.AddErrorMessage(string.Format(CultureHelper.GetCultureString("string_failed_get_user_card_number_info"), CardNumber));
                         return;

@@ -247,7 +247,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
                 { UpdateUserParam.MiddleName, MiddleName },
                 { UpdateUserParam.Gender, Gender }
             });
-            if (responce?.Data?.Status != Status.Success)
+            if (responce?.Data?.Status != ResponceStatus.Ok)
             {
                 PluginContext.Operations.AddErrorMessage(CultureHelper.GetCultureString("string_failed_to_save_user_data"));
                 return;
@@ -269,7 +269,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
         private void LoadUserInfo()
         {
             var response = PluginContext.UserClient.GetUserInfo(new KeyValuePair<UserIdParam, object>(UserIdParam.Phone, _phone));
-            if (response.Data?.Status != Status.Success)
+            if (response.Data?.Status != ResponceStatus.Ok)
             {
                 PluginContext.Operations.AddErrorMessage(string.Format(CultureHelper.GetCultureString("string_failed_to_get_information_about_user_number"), _phone));
                 return;

@@ -7,7 +7,6 @@ using RestSharp;
 using Plugin.SailPlay.App.Helpers;
 using Clients.SailPlay.Enums;
 using Clients.SailPlay.Models;
-using Plugin.SailPlay.App.Configs;
 using Clients.SailPlay.Params;
 using Plugin.SailPlay.App.Validators;
 using Serilog;

@@ -176,10 +176,9 @@ namespace Plugin.SailPlay.App.Wpf.Models
 				try
 				{
 					var _ordersHistoryListCount = _ordersHistoryList?.Count ?? 0;
-					// Pages hold 7 entries, so the last page index is Count / 7. Example: 15
-					// entries give pages 0..2, and 14 entries give 0..2 as well, where page 2 is
-					// then empty.
-					return OrdersHistoryIndexView < _ordersHistoryListCount / 7;
+					// Pages hold 7 entries, so the last page index is (Count - 1) / 7. Example: 15
+					// entries give pages 0..2, and 14 entries give 0..1.
+					return OrdersHistoryIndexView < (_ordersHistoryListCount - 1) / 7;
 				}
 				catch (Exception e)
 				{
@@ -213,8 +212,8 @@ namespace Plugin.SailPlay.App.Wpf.Models
 				{
 					var _pointsHistoryListCount = _pointsHistoryList?.Count ?? 0;
 					// Same paging rule as the orders history: 7 entries per page, last index is
-					// Count / 7.
-					return PointsHistoryIndexView < _pointsHistoryListCount / 7;
+					// (Count - 1) / 7.
+					return PointsHistoryIndexView < (_pointsHistoryListCount - 1) / 7;
 				}
 				catch(Exception e)
 				{
@@ -766,6 +765,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
 			// written to the order.
 			RunLoadingOperation(() =>
 			{
+				var isPointsActivated = !IsPointsActivated;
 				if (IsPointsActivated)
 				{
 					Points = 0;
@@ -776,9 +776,9 @@ namespace Plugin.SailPlay.App.Wpf.Models
 					Points = _pointsMax;
 				}
 
-				// Assigning Points above has already reset the flag to false, so this always ends
-				// up true. After deactivation, a second call shows 0 points as active.
-				IsPointsActivated = !IsPointsActivated;
+				// The new state is decided before Points is assigned, since assigning it resets the
+				// flag.
+				IsPointsActivated = isPointsActivated;
 				
 				var order = PluginContext.Operations.GetOrderById(OrderId);
 				order.SetPointsData(Points, _operationService);
@@ -798,7 +798,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
 				var order = PluginContext.Operations.GetOrderById(OrderId);
 
 				// Only activation is checked with the service. The code is written to the order
-				// only when the check returns Default; any other status leaves everything
+				// only when the check returns Applied; any other status leaves everything
 				// unchanged. Deactivation just flips the flag, and the flag's setter clears the
 				// order data.
 				if (!IsPromocodeActivated)
@@ -810,7 +810,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
 					SetLoadingMessage(GetCultureString("string_request_for_information_by_promo_code"));
 					PromocodeStatus = CheckPromocode(Promocode, phone);
 
-					if (PromocodeStatus == PromocodeStatus.Default)
+					if (PromocodeStatus == PromocodeStatus.Applied)
 					{
 						SetLoadingMessage(GetCultureString("string_application_of_promo_code"));
 						order.SetPromocodeData(Promocode, _operationService);

@@ -1,6 +1,6 @@
 using Plugin.SailPlay.App.Validators;
 using Plugin.SailPlay.App.Wpf.Base;
-using Plugin.SailPlay.App.Extensions.Order.MTS;
+using Plugin.SailPlay.App.Extensions.Order.Mts;
 using Plugin.SailPlay.App.Helpers;
 using Plugin.SailPlay.App.Wpf.Views;
 using Plugin.SailPlay.App.Extensions.Order.SailPlay;

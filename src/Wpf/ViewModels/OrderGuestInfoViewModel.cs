@@ -123,9 +123,7 @@ namespace Plugin.SailPlay.App.Wpf.ViewModels
         public ObservableCollection<Product> RecommendationProductCollection
         {
             get => Model?.RecommendationProductCollection;
-            // The setter writes to FavoriteProductCollection, while the getter reads
-            // RecommendationProductCollection.
-            set => Model.FavoriteProductCollection = value;
+            set => Model.RecommendationProductCollection = value;
         }
         public ObservableCollection<MarketingAction> PersonalActionCollection
         {
