@@ -276,26 +276,13 @@ namespace Clients.SailPlay.Clients
                 : _data.Users.FirstOrDefault(user => user.Cards.Contains(id));
         }
 
+        /// <summary>A copy of the guest's record as the service answers it, with the programme's actions.</summary>
         private UserData ToUserData(UserRecord user)
         {
-            return new UserData
-            {
-                Phone = user.Phone,
-                OriginUserId = user.Cards.FirstOrDefault(),
-                FirstName = user.FirstName,
-                LastName = user.LastName,
-                MiddleName = user.MiddleName,
-                Sex = user.Sex,
-                BirthDate = user.BirthDate,
-                Points = user.Points,
-                Tags = user.Tags.ToList(),
-                History = user.History.ToList(),
-                Privileges = user.Privileges.ToList(),
-                MarketingActions = _data.MarketingActions.ToList(),
-                FavoriteProducts = user.FavoriteProducts.ToList(),
-                RecommendedProducts = user.RecommendedProducts.ToList(),
-                BonusProducts = user.BonusProducts.ToList()
-            };
+            var userData = JsonConvert.DeserializeObject<UserData>(JsonConvert.SerializeObject(user, JsonSettings), JsonSettings);
+            userData.OriginUserId = user.Cards.FirstOrDefault();
+            userData.MarketingActions = _data.MarketingActions.ToList();
+            return userData;
         }
 
         private static T Error<T>(string message) where T : BaseResponse, new() => new T { Status = ResponceStatus.Error, Message = message };
@@ -312,22 +299,10 @@ namespace Clients.SailPlay.Clients
             public bool Returned { get; set; }
         }
 
-        private sealed class UserRecord
+        /// <summary>A guest as the service keeps one: the answer's fields and the guest's cards.</summary>
+        private sealed class UserRecord : UserData
         {
-            public string Phone { get; set; }
             public List<string> Cards { get; set; } = new List<string>();
-            public string FirstName { get; set; }
-            public string LastName { get; set; }
-            public string MiddleName { get; set; }
-            public Gender Sex { get; set; }
-            public DateTime? BirthDate { get; set; }
-            public int Points { get; set; }
-            public List<UserTag> Tags { get; set; } = new List<UserTag>();
-            public List<HistoryItem> History { get; set; } = new List<HistoryItem>();
-            public List<Privilege> Privileges { get; set; } = new List<Privilege>();
-            public List<string> FavoriteProducts { get; set; } = new List<string>();
-            public List<string> RecommendedProducts { get; set; } = new List<string>();
-            public List<string> BonusProducts { get; set; } = new List<string>();
         }
 
         private sealed class PromocodeRecord
