@@ -85,7 +85,6 @@ namespace Resto.Front.Api.Data.Security
 {
     public interface IUser
     {
-        Guid Id { get; }
         string Name { get; }
     }
 
@@ -116,27 +115,17 @@ namespace Resto.Front.Api.Data.Assortment
 
 namespace Resto.Front.Api.Data.Orders
 {
-    public enum OrderStatus
-    {
-        New,
-        Bill,
-        Closed
-    }
-
     public interface IOrderProductItem
     {
-        Guid Id { get; }
         IProduct Product { get; }
         decimal Amount { get; }
         decimal Price { get; }
-        decimal ResultSum { get; }
     }
 
     public interface IOrder
     {
         Guid Id { get; }
         int Number { get; }
-        OrderStatus Status { get; }
         decimal ResultSum { get; }
         IReadOnlyList<IOrderProductItem> Items { get; }
         IReadOnlyList<IPaymentItem> Payments { get; }
@@ -152,7 +141,6 @@ namespace Resto.Front.Api.Data.Payments
 {
     public interface IPaymentType
     {
-        Guid Id { get; }
         string Name { get; }
         string PaymentSystemKey { get; }
     }
@@ -192,10 +180,8 @@ namespace Resto.Front.Api.Data.Cheques
     public interface IChequeSale
     {
         Guid ProductId { get; }
-        string Name { get; }
         decimal Amount { get; }
         decimal Price { get; }
-        decimal Sum { get; }
     }
 
     /// <summary>A cheque the host prints for an order: a sale, or its storno (IsRefund).</summary>

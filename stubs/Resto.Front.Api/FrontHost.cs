@@ -87,7 +87,7 @@ namespace Resto.Front.Api.Host
 
         public void AddUser(string name, string pin)
         {
-            lock (_sync) _usersByPin[pin] = new User(Guid.NewGuid(), name);
+            lock (_sync) _usersByPin[pin] = new User(name);
         }
 
         public IOrder CreateOrder(params (IProduct Product, decimal Amount)[] items)
@@ -123,7 +123,7 @@ namespace Resto.Front.Api.Host
         public void PrintCheque(IOrder order, bool isRefund)
         {
             var current = GetOrderById(order.Id);
-            var sales = current.Items.Select(item => (IChequeSale)new ChequeSale(item.Product.Id, item.Product.Name, item.Amount, item.Price, item.ResultSum)).ToList();
+            var sales = current.Items.Select(item => (IChequeSale)new ChequeSale(item.Product.Id, item.Amount, item.Price)).ToList();
             var chequeTask = new ChequeTask(current.Id, current.Number, isRefund, sales);
             Print($"cheque{(isRefund ? " (storno)" : string.Empty)} for order #{current.Number}: {current.ResultSum}");
             foreach (var processor in Snapshot(_chequeTaskProcessors))
@@ -133,7 +133,7 @@ namespace Resto.Front.Api.Host
         public void CloseOrder(IOrder order)
         {
             var current = (Order)GetOrderById(order.Id);
-            current.Status = OrderStatus.Closed;
+            current.IsClosed = true;
             foreach (var handler in Snapshot(_orderClosed))
                 handler(current);
         }
@@ -286,14 +286,14 @@ namespace Resto.Front.Api.Host
             if (!(credentials is Credentials))
                 throw new UnauthorizedAccessException("An edit needs the credentials of a user of this host.");
             var current = (Order)GetOrderById(order.Id);
-            if (current.Status == OrderStatus.Closed && !allowClosed)
+            if (current.IsClosed && !allowClosed)
                 throw new InvalidOperationException($"Order #{current.Number} is closed.");
             return current;
         }
 
         private OrderProductItem AddItem(Order order, IProduct product, decimal amount)
         {
-            var item = new OrderProductItem(Guid.NewGuid(), product, amount, product.Price);
+            var item = new OrderProductItem(product, amount, product.Price);
             lock (_sync) order.ItemList.Add(item);
             return item;
         }
@@ -346,8 +346,7 @@ namespace Resto.Front.Api.Host
 
         private sealed class User : IUser
         {
-            public User(Guid id, string name) { Id = id; Name = name; }
-            public Guid Id { get; }
+            public User(string name) => Name = name;
             public string Name { get; }
         }
 
@@ -380,24 +379,21 @@ namespace Resto.Front.Api.Host
 
         private sealed class OrderProductItem : IOrderProductItem
         {
-            public OrderProductItem(Guid id, IProduct product, decimal amount, decimal price)
+            public OrderProductItem(IProduct product, decimal amount, decimal price)
             {
-                Id = id; Product = product; Amount = amount; Price = price;
+                Product = product; Amount = amount; Price = price;
             }
-            public Guid Id { get; }
             public IProduct Product { get; }
             public decimal Amount { get; }
             public decimal Price { get; }
-            public decimal ResultSum => Amount * Price;
         }
 
         private sealed class PaymentType : IPaymentType
         {
             public PaymentType(string name, string paymentSystemKey)
             {
-                Id = Guid.NewGuid(); Name = name; PaymentSystemKey = paymentSystemKey;
+                Name = name; PaymentSystemKey = paymentSystemKey;
             }
-            public Guid Id { get; }
             public string Name { get; }
             public string PaymentSystemKey { get; }
         }
@@ -419,8 +415,8 @@ namespace Resto.Front.Api.Host
             public Order(Guid id, int number) { Id = id; Number = number; }
             public Guid Id { get; }
             public int Number { get; }
-            public OrderStatus Status { get; set; }
-            public decimal ResultSum => ItemList.Sum(item => item.ResultSum);
+            public bool IsClosed { get; set; }
+            public decimal ResultSum => ItemList.Sum(item => item.Amount * item.Price);
             public List<IOrderProductItem> ItemList { get; } = new List<IOrderProductItem>();
             public List<IPaymentItem> PaymentList { get; } = new List<IPaymentItem>();
             public Dictionary<string, string> ExternalData { get; } = new Dictionary<string, string>();
@@ -430,15 +426,13 @@ namespace Resto.Front.Api.Host
 
         private sealed class ChequeSale : IChequeSale
         {
-            public ChequeSale(Guid productId, string name, decimal amount, decimal price, decimal sum)
+            public ChequeSale(Guid productId, decimal amount, decimal price)
             {
-                ProductId = productId; Name = name; Amount = amount; Price = price; Sum = sum;
+                ProductId = productId; Amount = amount; Price = price;
             }
             public Guid ProductId { get; }
-            public string Name { get; }
             public decimal Amount { get; }
             public decimal Price { get; }
-            public decimal Sum { get; }
         }
 
         private sealed class ChequeTask : IChequeTask
