@@ -2,9 +2,6 @@ using System;
 using System.IO;
 using System.Xml.Serialization;
 using Clients.MtsPremium.Models;
-using LazyCache;
-using LazyCache.Providers;
-using Microsoft.Extensions.Caching.Memory;
 using Plugin.SailPlay;
 using Plugin.SailPlay.App.Models;
 using Resto.Front.Api.Host;
@@ -45,8 +42,6 @@ namespace Plugin.SailPlay.Tests
             Host.AddUser("plugin", Consts.IikoUserPin);
             Host.AddProduct("Cappuccino", 200m, id: CappuccinoId);
             Host.AddProduct("Cheesecake", 300m, id: CheesecakeId);
-            // Every cache service shares one store; each test starts with an empty one.
-            CachingService.DefaultCacheProvider = new Lazy<ICacheProvider>(() => new MemoryCacheProvider(new MemoryCache(new MemoryCacheOptions())));
             PluginContext.ResetModule();
         }
 

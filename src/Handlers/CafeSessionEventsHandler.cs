@@ -1,6 +1,4 @@
 using System;
-using Clients.MtsPremium.Models;
-using Plugin.SailPlay.App.Models;
 
 namespace Plugin.SailPlay.App.Handlers
 {
@@ -14,18 +12,7 @@ namespace Plugin.SailPlay.App.Handlers
 
         public CafeSessionEventsHandler()
         {
-            _subscription = PluginContext.Notifications.SubscribeOnCafeSessionOpened(OnCafeSessionOpened);
-        }
-
-        /// <summary>
-        /// The settings are cached apart from the module (every cache service shares one store), so
-        /// they are dropped before the module is started afresh.
-        /// </summary>
-        private static void OnCafeSessionOpened()
-        {
-            PluginContext.AppCache.Remove(nameof(PluginConfig));
-            PluginContext.AppCache.Remove(nameof(MtsConfig));
-            PluginContext.ResetModule();
+            _subscription = PluginContext.Notifications.SubscribeOnCafeSessionOpened(PluginContext.ResetModule);
         }
 
         public void Dispose() => _subscription?.Dispose();

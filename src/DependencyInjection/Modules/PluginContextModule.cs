@@ -20,7 +20,9 @@ namespace Plugin.SailPlay.App.DependencyInjection.Modules
     {
         public override void Load()
         {
-            Bind<LazyCache.IAppCache>().ToMethod(context => new LazyCache.CachingService()).InSingletonScope();
+            // Each kernel gets a store of its own; the parameterless CachingService shares one static
+            // store, which would keep cached settings across a module reset.
+            Bind<LazyCache.IAppCache>().ToMethod(context => new LazyCache.CachingService(new LazyCache.Providers.MemoryCacheProvider(new Microsoft.Extensions.Caching.Memory.MemoryCache(new Microsoft.Extensions.Caching.Memory.MemoryCacheOptions())))).InSingletonScope();
             Bind<ILog>().ToMethod(context => Resto.Front.Api.PluginContext.Log);
             // Each resolution authenticates again by the fixed PIN, since this binding has no
             // singleton scope.
