@@ -13,6 +13,17 @@ namespace Plugin.SailPlay.App.Models
     /// </summary>
     public class CheckinData
     {
+        /// <summary>
+        /// The guest's data, asked of the loyalty service on first read and kept for this instance
+        /// once an answer came (a failed ask is tried again on the next read).
+        /// </summary>
+        private readonly Lazy<UserData> _userData;
+
+        public CheckinData()
+        {
+            _userData = new Lazy<UserData>(LoadUserData, System.Threading.LazyThreadSafetyMode.PublicationOnly);
+        }
+
         #region Public - Properties
 
         public string UserPhone { get; set; }
@@ -58,7 +69,7 @@ namespace Plugin.SailPlay.App.Models
 
         public IEnumerable<string> GetTags()
         {
-            return LoadUserData().Tags.Select(tag => tag.Name);
+            return _userData.Value.Tags.Select(tag => tag.Name);
         }
 
         /// <summary>
@@ -67,7 +78,7 @@ namespace Plugin.SailPlay.App.Models
         /// </summary>
         public IEnumerable<PointsHistory> GetPointsHistory()
         {
-            var userData = LoadUserData();
+            var userData = _userData.Value;
             var balance = userData.Points;
             var id = 0;
 
@@ -95,7 +106,7 @@ namespace Plugin.SailPlay.App.Models
         /// </summary>
         public IEnumerable<OrderHistory> GetOrdersHistory()
         {
-            return LoadUserData().History
+            return _userData.Value.History
                 .Where(item => item.Action == "purchase")
                 .OrderByDescending(item => item.ActionDate)
                 .Select((item, index) => new OrderHistory()
@@ -110,7 +121,7 @@ namespace Plugin.SailPlay.App.Models
 
         public IEnumerable<PrivilegeItem> GetPrivilege()
         {
-            return LoadUserData().Privileges.Select(item => new PrivilegeItem()
+            return _userData.Value.Privileges.Select(item => new PrivilegeItem()
             {
                 Description = item.Description,
                 CountPrefix = "x",
@@ -124,7 +135,7 @@ namespace Plugin.SailPlay.App.Models
         /// </summary>
         public IEnumerable<SubscriptionItem> GetSubscriptions()
         {
-            var userData = LoadUserData();
+            var userData = _userData.Value;
 
             return userData.MarketingActions
                 .Where(action => action.Attributes?.ContainsKey("period") == true)
@@ -132,18 +143,18 @@ namespace Plugin.SailPlay.App.Models
                 .ToList();
         }
 
-        public IEnumerable<Product> GetFavoriteProducts() => ParseProducts(LoadUserData().FavoriteProducts);
+        public IEnumerable<Product> GetFavoriteProducts() => ParseProducts(_userData.Value.FavoriteProducts);
 
-        public IEnumerable<Product> GetRecommendationProducts() => ParseProducts(LoadUserData().RecommendedProducts);
+        public IEnumerable<Product> GetRecommendationProducts() => ParseProducts(_userData.Value.RecommendedProducts);
 
-        public IEnumerable<Product> GetBonusProducts() => ParseProducts(LoadUserData().BonusProducts);
+        public IEnumerable<Product> GetBonusProducts() => ParseProducts(_userData.Value.BonusProducts);
 
         /// <summary>
         /// The marketing actions open to the guest that are not subscriptions.
         /// </summary>
         public IEnumerable<MarketingAction> GetPersonalActions()
         {
-            return LoadUserData().MarketingActions
+            return _userData.Value.MarketingActions
                 .Where(action => action.Attributes?.ContainsKey("period") != true)
                 .Select(action => new MarketingAction() { Description = action.Description });
         }
