@@ -95,7 +95,7 @@ namespace Plugin.SailPlay.Tests
             var order = fixture.CreateOrder();
 
             Assert.False(fixture.Host.ScanBarcode(order, "XYZ-0000\n"));
-            Assert.Null(order.GetPromocodeData());
+            Assert.Equal(string.Empty, order.GetPromocodeData());
         }
 
         private static IOrder CheckedInOrder(PluginFixture fixture)

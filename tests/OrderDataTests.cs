@@ -32,7 +32,7 @@ namespace Plugin.SailPlay.Tests
 
             order.ClearPromocodeData().ClearCheckinData().AsUnsendedToMts();
 
-            Assert.Null(order.GetPromocodeData());
+            Assert.Equal(string.Empty, order.GetPromocodeData());
             Assert.Null(order.GetCheckinData());
             Assert.False(order.IsSendedToMts());
             Assert.Equal(PremiumStatus.None, untouched.GetPremiumStatus());

@@ -49,8 +49,12 @@ namespace Plugin.SailPlay.App.Wpf.Base
 
         public void Dispose()
         {
-            Model?.Dispose();
-            Model = null;
+            if (_model != null)
+            {
+                _model.PropertyChanged -= OnModelPropertyChanged;
+                _model.Dispose();
+                _model = null;
+            }
             Window = null;
         }
     }

@@ -7,7 +7,6 @@ namespace Plugin.SailPlay.App.Wpf.Base
     {
         private readonly Action<object> _execute;
         private readonly Func<object, bool> _canExecute;
-        private event EventHandler RaisedCanExecuteChanged;
 
         public RelayCommand(Action<object> execute, Func<object, bool> canExecute = null)
         {
@@ -18,23 +17,15 @@ namespace Plugin.SailPlay.App.Wpf.Base
         /// <summary>Asked again on the UI's own triggers and on <see cref="RaiseCanExecuteChanged"/>.</summary>
         public event EventHandler CanExecuteChanged
         {
-            add
-            {
-                CommandManager.RequerySuggested += value;
-                RaisedCanExecuteChanged += value;
-            }
-            remove
-            {
-                CommandManager.RequerySuggested -= value;
-                RaisedCanExecuteChanged -= value;
-            }
+            add => CommandManager.RequerySuggested += value;
+            remove => CommandManager.RequerySuggested -= value;
         }
 
         public bool CanExecute(object parameter) => _canExecute?.Invoke(parameter) ?? true;
 
         public void Execute(object parameter) => _execute(parameter);
 
-        public void RaiseCanExecuteChanged() => RaisedCanExecuteChanged?.Invoke(this, EventArgs.Empty);
+        public void RaiseCanExecuteChanged() => CommandManager.InvalidateRequerySuggested();
     }
 
     public class RelayCommand<T> : RelayCommand

@@ -294,9 +294,8 @@ namespace Plugin.SailPlay.App.Wpf.Models
                 }
 
                 // A guest info view is shown only when first, last and middle names are all filled
-                // in; otherwise the profile view opens for completing them. The cast in the first
-                // branch throws if there is no order.
-                if (!string.IsNullOrWhiteSpace(findUserResponceData.FirstName) &&
+                // in and there is an order; otherwise the profile view opens.
+                if (_orderId.HasValue && !string.IsNullOrWhiteSpace(findUserResponceData.FirstName) &&
                     !string.IsNullOrWhiteSpace(findUserResponceData.LastName) &&
                     !string.IsNullOrWhiteSpace(findUserResponceData.MiddleName))
                 {

@@ -48,11 +48,10 @@ namespace Plugin.SailPlay.App.Wpf.ViewModels
         public RelayCommand LastNameKeyboardCommand => new RelayCommand(_ => { Model?.ShowLastNameKeyboard(); });
         public RelayCommand MiddleNameKeyboardCommand => new RelayCommand(_ => { Model?.ShowMiddleNameKeyboard(); });
         /// <summary>
-        /// The can-execute check is true only for the gender already chosen, so the button for the
-        /// current gender is the enabled one.
+        /// Each button is enabled while the gender is not yet its own.
         /// </summary>
-        public RelayCommand MaleSelectCommand => new RelayCommand(_ => { Model?.MaleSelect(); }, _ => Gender == Gender.Male);
-        public RelayCommand FemaleSelectCommand => new RelayCommand(_ => { Model?.FemaleSelect(); }, _ => Gender == Gender.Female);
+        public RelayCommand MaleSelectCommand => new RelayCommand(_ => { Model?.MaleSelect(); }, _ => Gender != Gender.Male);
+        public RelayCommand FemaleSelectCommand => new RelayCommand(_ => { Model?.FemaleSelect(); }, _ => Gender != Gender.Female);
 
         public RelayCommand CloseCommand => new RelayCommand(_ => { Model?.ClosePopUp(); });
         public RelayCommand SaveCommand => new RelayCommand(_ => { Model?.Save(); });

@@ -13,7 +13,7 @@ namespace Plugin.SailPlay.App.Extensions.Order.SailPlay
 
         public static string GetPromocodeData(this IOrder order)
         {
-            return GetExternalData<string>(order, PromocodeDataKey);
+            return GetExternalData<string>(order, PromocodeDataKey) ?? string.Empty;
         }
 
         public static IOrder SetPromocodeData(this IOrder order, string promocode, IOperationService operationService = null)
