@@ -42,10 +42,6 @@ namespace Plugin.SailPlay.App.Helpers
                 // when it switches from ru-RU to en-US.
                 if (_lastLangKey != curLangKey)
                 {
-                    // The key is stored before loading. If loading then throws, later calls with
-                    // the same key return the previously cached dictionary.
-                    _lastLangKey = curLangKey;
-
                     var filePath = new Uri(string.Format(CultureStringsResPathFormat, curLangKey), UriKind.Relative);
 
                     var resDictionary = new ResourceDictionary()
@@ -54,6 +50,9 @@ namespace Plugin.SailPlay.App.Helpers
                     };
 
                     _lastResourceDictionary = resDictionary;
+                    // The key is stored only after loading succeeds, so a failed load is tried
+                    // again on the next call.
+                    _lastLangKey = curLangKey;
 
                     return resDictionary;
                 }
@@ -78,7 +77,7 @@ namespace Plugin.SailPlay.App.Helpers
 
         public static string GetCultureUriPath()
         {
-            return GetCultureResourceDictionary().Source.LocalPath;
+            return GetCultureResourceDictionary().Source.OriginalString;
         }
 
         public static string GetCultureString(string key)

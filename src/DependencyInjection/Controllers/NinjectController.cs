@@ -18,7 +18,9 @@ namespace Plugin.SailPlay.App.DependencyInjection.Controllers
 
         public void ResetModule()
         {
-            // A new kernel is built on every reset; the previous kernel is not disposed here.
+            // A new kernel is built on every reset; the previous kernel and its singletons are
+            // disposed.
+            Kernel?.Dispose();
             Kernel = new StandardKernel(Module);
         }
 
@@ -28,6 +30,7 @@ namespace Plugin.SailPlay.App.DependencyInjection.Controllers
         /// </summary>
         public void SetModule(NinjectModule ninjectModule)
         {
+            Kernel?.Dispose();
             Kernel = new StandardKernel(ninjectModule);
         }
 
@@ -38,12 +41,13 @@ namespace Plugin.SailPlay.App.DependencyInjection.Controllers
         }
 
         /// <summary>
-        /// Only the module from the constructor is disposed, not the kernels built from it.
+        /// Disposes the current kernel and the module from the constructor.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
             if (disposing)
             {
+                Kernel?.Dispose();
                 Module?.Dispose();
             }
         }

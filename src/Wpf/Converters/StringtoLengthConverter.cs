@@ -11,8 +11,8 @@ namespace Plugin.SailPlay.App.Wpf.Converters
 		{
 			var str = value as string;
 			// Counts only non-whitespace characters, so "AB C" gives 3; a null or non-string value
-			// throws.
-			return str.Where(i => !char.IsWhiteSpace(i)).Count();
+			// gives 0.
+			return str?.Where(i => !char.IsWhiteSpace(i)).Count() ?? 0;
 		}
 
 		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -14,11 +14,13 @@ namespace Plugin.SailPlay.App.Wpf.Helpers
 		readonly TimeSpan _delay = TimeSpan.FromMilliseconds(100);
 		private readonly Timer _processBarcodeTimer;
 		private readonly Action<string> _processBarcode;
+		private readonly Window _view;
 		private string _barcode;
 		private DateTime _lastKeystroke = DateTime.MinValue;
 
 		public BarcodeScanner(Window view, Action<string> processBarcode)
 		{
+			_view = view;
 			view.KeyDown += View_KeyDown;
 			_processBarcode = processBarcode;
 			_processBarcodeTimer = new Timer(_delay.TotalMilliseconds);
@@ -27,6 +29,14 @@ namespace Plugin.SailPlay.App.Wpf.Helpers
 
 		private void Elapsed(object sender, ElapsedEventArgs e)
 		{
+			// The timer ticks on a pool thread; the buffer is read and passed on on the window's
+			// thread, where the keys arrive.
+			if (!_view.Dispatcher.CheckAccess())
+			{
+				_view.Dispatcher.Invoke(() => Elapsed(sender, e));
+				return;
+			}
+
 			// The timer ticks every 100 ms but fires only after a full 100 ms gap since the last
 			// key.
 			if (DateTime.Now - _lastKeystroke > _delay)
@@ -71,6 +81,7 @@ namespace Plugin.SailPlay.App.Wpf.Helpers
 
 		public void Dispose()
 		{
+			_view.KeyDown -= View_KeyDown;
 			if (null != _processBarcodeTimer)
 			{
 				_processBarcodeTimer.Stop();
@@ -128,8 +139,8 @@ namespace Plugin.SailPlay.App.Wpf.Helpers
 				case Key.Multiply: return "*";
 				case Key.Add: return "+";
 				case Key.Subtract: return "-";
-				case Key.Decimal: return "^";
-				case Key.Divide: return ":";
+				case Key.Decimal: return ".";
+				case Key.Divide: return "/";
 				case Key.Oem1: return ":";
 				case Key.OemPlus: return "+";
 				case Key.OemComma: return ",";

@@ -284,6 +284,10 @@ namespace Plugin.SailPlay.App.Wpf.Models
 						// code from the incoming text, so only what was typed after it stays.
 						_promocode = (value ?? "").Replace(_promocode, string.Empty);
 					}
+					else
+					{
+						_promocode = value;
+					}
 
 					_clear = false;
 				}
@@ -364,6 +368,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
 				if (!_isPromocodeActivated)
 				{
 					order.ClearPromocodeData(_operationService);
+					PromocodeTitle = GetCultureString("string_promocode");
 				}
 			}
 		}

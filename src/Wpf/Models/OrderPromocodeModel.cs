@@ -63,6 +63,10 @@ namespace Plugin.SailPlay.App.Wpf.Models
 					{
 						_promocode = (value ?? string.Empty).Replace(_promocode, string.Empty);
 					}
+					else
+					{
+						_promocode = value;
+					}
 
 					_clear = false;
 				}
@@ -104,6 +108,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
 				if (!_isPromocodeActivated)
 				{
 					order.ClearPromocodeData(_operationService);
+					PromocodeTitle = CultureHelper.GetCultureString("string_promocode");
 				}
 			}
 		}
