@@ -175,10 +175,10 @@ namespace Plugin.SailPlay.App.Wpf.Models
 			{
 				try
 				{
-					var _ordersHistoryListCount = _ordersHistoryList?.Count ?? 0;
+					var ordersHistoryListCount = _ordersHistoryList?.Count ?? 0;
 					// Pages hold 7 entries, so the last page index is (Count - 1) / 7. Example: 15
 					// entries give pages 0..2, and 14 entries give 0..1.
-					return OrdersHistoryIndexView < (_ordersHistoryListCount - 1) / 7;
+					return OrdersHistoryIndexView < (ordersHistoryListCount - 1) / 7;
 				}
 				catch (Exception e)
 				{
@@ -210,10 +210,10 @@ namespace Plugin.SailPlay.App.Wpf.Models
 			{
 				try
 				{
-					var _pointsHistoryListCount = _pointsHistoryList?.Count ?? 0;
+					var pointsHistoryListCount = _pointsHistoryList?.Count ?? 0;
 					// Same paging rule as the orders history: 7 entries per page, last index is
 					// (Count - 1) / 7.
-					return PointsHistoryIndexView < (_pointsHistoryListCount - 1) / 7;
+					return PointsHistoryIndexView < (pointsHistoryListCount - 1) / 7;
 				}
 				catch(Exception e)
 				{
@@ -422,15 +422,14 @@ namespace Plugin.SailPlay.App.Wpf.Models
 						OnPropertyChanged();
 					}
 
-					// This local shadows the property and holds the first entry of the page, value
-					// * 7. Example: page 2 starts at entry 14; with 17 entries count is 3, so
-					// entries 14..16 are shown.
-					var OrdersHistoryIndexView = value * 7;
-					var _ordersHistoryListCount = _ordersHistoryList?.Count ?? 0;
+					// The first entry of the page is value * 7. Example: page 2 starts at entry 14;
+					// with 17 entries count is 3, so entries 14..16 are shown.
+					var firstEntryIndex = value * 7;
+					var ordersHistoryListCount = _ordersHistoryList?.Count ?? 0;
 					// Takes at most 7 entries. On a page past the end the difference is negative,
 					// and GetRange throws.
-					var count = _ordersHistoryListCount - OrdersHistoryIndexView > 7 ? 7 : _ordersHistoryListCount - OrdersHistoryIndexView;
-					var list = _ordersHistoryList?.GetRange(OrdersHistoryIndexView, count) ?? Enumerable.Empty<OrderHistory>().ToList();
+					var count = ordersHistoryListCount - firstEntryIndex > 7 ? 7 : ordersHistoryListCount - firstEntryIndex;
+					var list = _ordersHistoryList?.GetRange(firstEntryIndex, count) ?? Enumerable.Empty<OrderHistory>().ToList();
 					OrdersHistoryView = new ObservableCollection<OrderHistory>(list);
 				}
 				catch (ArgumentOutOfRangeException) { }
@@ -486,12 +485,12 @@ namespace Plugin.SailPlay.App.Wpf.Models
 						OnPropertyChanged();
 					}
 
-					// This local shadows the property and holds the first entry of the page (value
-					// * 7); clamping and failures follow the orders history setter.
-					var PointsHistoryIndexView = value * 7;
-					var _pointsHistoryListCount = _pointsHistoryList?.Count ?? 0;
-					var count = _pointsHistoryListCount - PointsHistoryIndexView > 7 ? 7 : _pointsHistoryListCount - PointsHistoryIndexView;
-					var list = _pointsHistoryList?.GetRange(PointsHistoryIndexView, count) ?? Enumerable.Empty<PointsHistory>().ToList();
+					// The first entry of the page is value * 7; clamping and failures follow the
+					// orders history setter.
+					var firstEntryIndex = value * 7;
+					var pointsHistoryListCount = _pointsHistoryList?.Count ?? 0;
+					var count = pointsHistoryListCount - firstEntryIndex > 7 ? 7 : pointsHistoryListCount - firstEntryIndex;
+					var list = _pointsHistoryList?.GetRange(firstEntryIndex, count) ?? Enumerable.Empty<PointsHistory>().ToList();
 					PointsHistoryView = new ObservableCollection<PointsHistory>(list);
 				}
 				catch (ArgumentOutOfRangeException) { }
