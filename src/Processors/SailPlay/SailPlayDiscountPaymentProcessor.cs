@@ -25,11 +25,11 @@ namespace Processors.SailPlay
         /// <summary>
         /// Ключ процессора платежной системы
         /// </summary>
-        public string PaymentSystemKey { get { return "sailplay discount"; } }
+        public string PaymentSystemKey { get { return Consts.SailPlayDiscountSystemKey; } }
         /// <summary>
         /// Имя процессора платежной системы
         /// </summary>
-        public string PaymentSystemName { get { return "SailPlay discount"; } }
+        public string PaymentSystemName { get { return Consts.SailPlayDiscountSystemName; } }
 
         /// <summary>
         /// Returning null gives the remoting proxy an infinite lease, so the host can keep calling

@@ -25,11 +25,11 @@ namespace Processors.SailPlay
         /// <summary>
         /// Ключ процессора платежной системы
         /// </summary>
-        public string PaymentSystemKey { get { return "sailplaypay"; } }
+        public string PaymentSystemKey { get { return Consts.SailPlaySystemKey; } }
         /// <summary>
         /// Имя процессора платежной системы
         /// </summary>
-        public string PaymentSystemName { get { return "SailPlay Pay"; } }
+        public string PaymentSystemName { get { return Consts.SailPlaySystemName; } }
 
         /// <summary>
         /// Null lease keeps the remoting proxy alive for the plugin's whole lifetime instead of
