@@ -55,7 +55,7 @@ namespace Plugin.SailPlay.App.Helpers
                 {
                     _timerAction?.Invoke(_secondsBeforeSending);
 
-                    Thread.Sleep((int)TimeSpan.FromSeconds(1).TotalMilliseconds);
+                    Thread.Sleep(TimeSpan.FromSeconds(1));
 
                     _secondsBeforeSending--;
                 }

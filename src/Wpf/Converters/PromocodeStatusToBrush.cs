@@ -23,12 +23,12 @@ namespace Plugin.SailPlay.App.Wpf.Converters
 			// A direct cast: a null or non-status value throws instead of falling to default.
 			switch ((PromocodeHelper.PromocodeStatus)value)
 			{
-				case PromocodeHelper.PromocodeStatus.Applied: return (SolidColorBrush)new BrushConverter().ConvertFromString(PromocodeAppliedColor);
-				case PromocodeHelper.PromocodeStatus.NotFound: return (SolidColorBrush)new BrushConverter().ConvertFromString(PromocodeNotFoundColor);
-				case PromocodeHelper.PromocodeStatus.NotAvailable: return (SolidColorBrush)new BrushConverter().ConvertFromString(PromocodeNotAvailableColor);
-				case PromocodeHelper.PromocodeStatus.Default: return (SolidColorBrush)new BrushConverter().ConvertFromString(PromocodeDefaultColor);
+				case PromocodeHelper.PromocodeStatus.Applied: return new BrushConverter().ConvertFromString(PromocodeAppliedColor);
+				case PromocodeHelper.PromocodeStatus.NotFound: return new BrushConverter().ConvertFromString(PromocodeNotFoundColor);
+				case PromocodeHelper.PromocodeStatus.NotAvailable: return new BrushConverter().ConvertFromString(PromocodeNotAvailableColor);
+				case PromocodeHelper.PromocodeStatus.Default: return new BrushConverter().ConvertFromString(PromocodeDefaultColor);
 				// Unknown enum values are shown in the default white.
-				default: return (SolidColorBrush)new BrushConverter().ConvertFromString(PromocodeDefaultColor);
+				default: return new BrushConverter().ConvertFromString(PromocodeDefaultColor);
 			}
 		}
 

@@ -123,8 +123,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
                 try
                 {
                     var isoDateTime = DateTime.Parse(CorrectBirthDate);
-                    var now = DateTimeOffset.Now;
-                    return isoDateTime < now.DateTime;
+                    return isoDateTime < DateTimeOffset.Now.DateTime;
                 }
                 catch (IndexOutOfRangeException)
                 {
